@@ -1,0 +1,14 @@
+// Stand-in for the maker's Melsabex.Library library, which can't be had here: only the exception
+// that src/ throws.
+using System;
+
+namespace Melsabex.Library
+{
+    public class ValidationException : Exception
+    {
+        public ValidationException(string message) : base(message)
+        {
+
+        }
+    }
+}

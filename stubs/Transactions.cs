@@ -1,0 +1,27 @@
+// Stand-in for the maker's Melsabex.Transactions library, which can't be had here: a scope that
+// hands on to System.Transactions.TransactionScope.
+using System;
+using System.Transactions;
+
+namespace Melsabex.Transactions
+{
+    public class TxScope : IDisposable
+    {
+        private readonly TransactionScope scope;
+
+        public TxScope(TransactionScopeOption option)
+        {
+            scope = new TransactionScope(option);
+        }
+
+        public void Complete()
+        {
+            scope.Complete();
+        }
+
+        public void Dispose()
+        {
+            scope.Dispose();
+        }
+    }
+}
