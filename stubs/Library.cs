@@ -1,5 +1,4 @@
-// Stand-in for the maker's Melsabex.Library library, which can't be had here: only the exception
-// that src/ throws.
+// Stand-in for the maker's Melsabex.Library library, which can't be had here.
 using System;
 
 namespace Melsabex.Library

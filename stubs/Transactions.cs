@@ -1,5 +1,4 @@
-// Stand-in for the maker's Melsabex.Transactions library, which can't be had here: a scope that
-// hands on to System.Transactions.TransactionScope.
+// Stand-in for the maker's Melsabex.Transactions library, which can't be had here.
 using System;
 using System.Transactions;
 

@@ -6,9 +6,6 @@ namespace Melsabex.SecurityManager.DA
 {
     public class InheritedGroup
     {
-        /// <summary>
-        /// Tables[0] holds the groups of exactly that name.
-        /// </summary>
         public DataSet GetGroupName(string groupName)
         {
             DataSet ds = new DataSet();

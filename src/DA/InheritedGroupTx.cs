@@ -1,15 +1,10 @@
 using System.Collections;
 using Melsabex.Common;
-using Melsabex.SecurityManager.Entity;
 using Melsabex.SecurityManager.EntityDataModel;
 using Npgsql;
 
 namespace Melsabex.SecurityManager.DA
 {
-    /// <summary>
-    /// Group changes for Group.SaveGroup; each step opens its own context, which joins the ambient
-    /// transaction.
-    /// </summary>
     public class InheritedGroupTx
     {
         public int InsertNewGroup(string groupName, string description)
@@ -25,14 +20,11 @@ namespace Melsabex.SecurityManager.DA
             }
         }
 
-        /// <summary>
-        /// The group's parents become exactly the keys of groups.
-        /// </summary>
         public void InheritableGroupsDeleteInsert(string groupID, Hashtable groups)
         {
             using (SecurityManagerEntities sle = new SecurityManagerEntities())
             {
-                foreach (GetInheritedGroups_Result parent in sle.GetInheritedGroups(groupID))
+                foreach (var parent in sle.GetInheritedGroups(groupID))
                 {
                     sle.InheritableGroupsDeleteAncestorsDescendants(groupID, parent.GroupID.ToString());
                 }
@@ -44,8 +36,7 @@ namespace Melsabex.SecurityManager.DA
         }
 
         /// <summary>
-        /// The group's privileges in the application become exactly privs (key PrivilegeID, value
-        /// explicit denial).
+        /// privs: key PrivilegeID, value explicit denial.
         /// </summary>
         public void GroupPrivsDeleteInsert(string groupID, string applicationID, Hashtable privs)
         {
@@ -59,15 +50,11 @@ namespace Melsabex.SecurityManager.DA
             }
         }
 
-        /// <summary>
-        /// The group's users become exactly the keys of users, added and removed by editUser.
-        /// </summary>
         public void GroupUsersDeleteInsert(string groupID, Hashtable users, string editUser)
         {
             using (SecurityManagerEntities sle = new SecurityManagerEntities())
             {
-                foreach (spGroupSelectGroupMemberUsersForGroupMaintenancePage_Result user in
-                    sle.spGroupSelectGroupMemberUsersForGroupMaintenancePage(groupID.To<int>()))
+                foreach (var user in sle.spGroupSelectGroupMemberUsersForGroupMaintenancePage(groupID.To<int>()))
                 {
                     sle.UserGroupXrefDelete(user.UserID, groupID.To<int>(), editUser);
                 }

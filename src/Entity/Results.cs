@@ -1,4 +1,3 @@
-// The result classes of the stored procedures: one a procedure that returns rows, a property a column.
 using System;
 
 namespace Melsabex.SecurityManager.Entity
@@ -11,12 +10,9 @@ namespace Melsabex.SecurityManager.Entity
         public bool Active { get; set; }
     }
 
-    public class GetApplicationPrivileges_Result
+    public class GetApplicationPrivileges_Result : spPrivilegeSelectByApplicationAndCode_Result
     {
-        public int PrivilegeID { get; set; }
         public int? ParentID { get; set; }
-        public string Name { get; set; }
-        public string fdPrivilegeCode { get; set; }
     }
 
     public class GetInheritedGroups_Result
@@ -31,10 +27,8 @@ namespace Melsabex.SecurityManager.Entity
         public string UserName { get; set; }
     }
 
-    public class spGroupSelectGroupMemberGroupsForGroupMaintenancePage_Result
+    public class spGroupSelectGroupMemberGroupsForGroupMaintenancePage_Result : GetInheritedGroups_Result
     {
-        public int GroupID { get; set; }
-        public string GroupName { get; set; }
     }
 
     public class GetPrivilegeDetails_Result
@@ -55,10 +49,8 @@ namespace Melsabex.SecurityManager.Entity
         public string Name { get; set; }
     }
 
-    public class spGetPrivilegeTypeByName_Result
+    public class spGetPrivilegeTypeByName_Result : GetPrivilegeTypes_Result
     {
-        public int PrivilegeTypeID { get; set; }
-        public string Name { get; set; }
     }
 
     public class GetParentPrivileges_Result
@@ -68,32 +60,22 @@ namespace Melsabex.SecurityManager.Entity
         public int ApplicationID { get; set; }
     }
 
-    public class GetGroupsByPrivilegeID_Result
+    public class GetGroupsByPrivilegeID_Result : GetInheritedGroups_Result
     {
-        public int GroupID { get; set; }
-        public string GroupName { get; set; }
         public bool ExplicitDenial { get; set; }
     }
 
-    public class GetUsersByPrivilegeID_Result
+    public class GetUsersByPrivilegeID_Result : spGroupSelectGroupMemberUsersForGroupMaintenancePage_Result
     {
-        public int UserID { get; set; }
-        public string UserName { get; set; }
     }
 
-    public class spPrivilegesFetchForUserMaintenanceByAppID_Result
+    public class spPrivilegesFetchForUserMaintenanceByAppID_Result : spPrivilegeSelectByApplicationAndCode_Result
     {
-        public int PrivilegeID { get; set; }
-        public string Name { get; set; }
-        public string fdPrivilegeCode { get; set; }
         public bool Granted { get; set; }
     }
 
-    public class spPrivilegesFetchForGroupMaintenanceByAppIDGroupID_Result
+    public class spPrivilegesFetchForGroupMaintenanceByAppIDGroupID_Result : spPrivilegeSelectByApplicationAndCode_Result
     {
-        public int PrivilegeID { get; set; }
-        public string Name { get; set; }
-        public string fdPrivilegeCode { get; set; }
         public bool InGroup { get; set; }
         public bool? ExplicitDenial { get; set; }
     }
@@ -105,11 +87,8 @@ namespace Melsabex.SecurityManager.Entity
         public string fdPrivilegeCode { get; set; }
     }
 
-    public class spPrivilegeSelectByApplicationCodeUserID_Result
+    public class spPrivilegeSelectByApplicationCodeUserID_Result : spPrivilegeSelectByApplicationAndCode_Result
     {
-        public int PrivilegeID { get; set; }
-        public string Name { get; set; }
-        public string fdPrivilegeCode { get; set; }
     }
 
     public class spMenuGetByUserAndApp_Result

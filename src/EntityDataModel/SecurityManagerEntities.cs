@@ -2,20 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Melsabex.Common;
 using Melsabex.SecurityManager.Entity;
 using Npgsql;
 
 namespace Melsabex.SecurityManager.EntityDataModel
 {
-    /// <summary>
-    /// The entity data model: each context holds one open connection, and each stored procedure is
-    /// a method that runs the PostgreSQL function of the same name (db/SecurityManager.sql).
-    /// </summary>
     public class SecurityManagerEntities : IDisposable
     {
-        /// <summary>
-        /// The one connection setting, used by the DA classes too.
-        /// </summary>
         public static readonly string ConnectionString = Environment.GetEnvironmentVariable("SECURITYMANAGER_DB")
             ?? "Host=localhost;Database=securitymanager;Username=postgres;Password=postgres";
 
@@ -42,24 +36,24 @@ namespace Melsabex.SecurityManager.EntityDataModel
             return Execute<GetApplicationPrivileges_Result>("GetApplicationPrivileges", appID);
         }
 
-        public List<int?> spGroupIDGetByGroupName(string groupName)
+        public List<int?> spGroupIDGetByGroupName(string name)
         {
-            return Execute<int?>("spGroupIDGetByGroupName", groupName);
+            return Execute<int?>("spGroupIDGetByGroupName", name);
         }
 
-        public int GroupPrivilegeXRefDeleteCommand(int groupID, int appID, string privilegeCode, int? privilegeID)
+        public int GroupPrivilegeXRefDeleteCommand(int groupID, int appID, string code, int? privID)
         {
-            return Execute<int>("GroupPrivilegeXRefDeleteCommand", groupID, appID, privilegeCode, privilegeID).FirstOrDefault();
+            return Execute<int>("GroupPrivilegeXRefDeleteCommand", groupID, appID, code, privID).FirstOrDefault();
         }
 
-        public int GroupPrivilegeXRefInsertCommand(int groupID, int privilegeID, bool explicitDenial)
+        public int GroupPrivilegeXRefInsertCommand(int groupID, int privID, bool explicitDenial)
         {
-            return Execute<int>("GroupPrivilegeXRefInsertCommand", groupID, privilegeID, explicitDenial).FirstOrDefault();
+            return Execute<int>("GroupPrivilegeXRefInsertCommand", groupID, privID, explicitDenial).FirstOrDefault();
         }
 
-        public int spGroupPrivilegeXRefDelete(int groupID, int privilegeID)
+        public int spGroupPrivilegeXRefDelete(int groupID, int privID)
         {
-            return Execute<int>("spGroupPrivilegeXRefDelete", groupID, privilegeID).FirstOrDefault();
+            return Execute<int>("spGroupPrivilegeXRefDelete", groupID, privID).FirstOrDefault();
         }
 
         public List<GetInheritedGroups_Result> GetInheritedGroups(string groupID)
@@ -67,14 +61,14 @@ namespace Melsabex.SecurityManager.EntityDataModel
             return Execute<GetInheritedGroups_Result>("GetInheritedGroups", groupID);
         }
 
-        public int InheritableGroupsInsert(string groupID, string parentGroupID, bool inheritable)
+        public int InheritableGroupsInsert(string groupID, string parentID, bool inheritable)
         {
-            return Execute<int>("InheritableGroupsInsert", groupID, parentGroupID, inheritable).FirstOrDefault();
+            return Execute<int>("InheritableGroupsInsert", groupID, parentID, inheritable).FirstOrDefault();
         }
 
-        public int InheritableGroupsDeleteAncestorsDescendants(string groupID, string parentGroupID)
+        public int InheritableGroupsDeleteAncestorsDescendants(string groupID, string parentID)
         {
-            return Execute<int>("InheritableGroupsDeleteAncestorsDescendants", groupID, parentGroupID).FirstOrDefault();
+            return Execute<int>("InheritableGroupsDeleteAncestorsDescendants", groupID, parentID).FirstOrDefault();
         }
 
         public int UserGroupXrefInsert(int userID, int groupID, string addedBy)
@@ -97,19 +91,19 @@ namespace Melsabex.SecurityManager.EntityDataModel
             return Execute<spGroupSelectGroupMemberGroupsForGroupMaintenancePage_Result>("spGroupSelectGroupMemberGroupsForGroupMaintenancePage", groupID);
         }
 
-        public List<GetPrivilegeDetails_Result> GetPrivilegeDetails(int privilegeID)
+        public List<GetPrivilegeDetails_Result> GetPrivilegeDetails(int privID)
         {
-            return Execute<GetPrivilegeDetails_Result>("GetPrivilegeDetails", privilegeID);
+            return Execute<GetPrivilegeDetails_Result>("GetPrivilegeDetails", privID);
         }
 
-        public List<int?> spPrivilegeInsert(int parentID, string name, string description, int typeID, bool privilegeDefault, int appID, string privilegeCode)
+        public List<int?> spPrivilegeInsert(int parentID, string name, string desc, int typeID, bool defPriv, int appID, string code)
         {
-            return Execute<int?>("spPrivilegeInsert", parentID, name, description, typeID, privilegeDefault, appID, privilegeCode);
+            return Execute<int?>("spPrivilegeInsert", parentID, name, desc, typeID, defPriv, appID, code);
         }
 
-        public List<int?> spPrivilegeUpdate(int privilegeID, int parentID, string name, string description, int typeID, bool privilegeDefault, int appID, string privilegeCode)
+        public List<int?> spPrivilegeUpdate(int privID, int parentID, string name, string desc, int typeID, bool defPriv, int appID, string code)
         {
-            return Execute<int?>("spPrivilegeUpdate", privilegeID, parentID, name, description, typeID, privilegeDefault, appID, privilegeCode);
+            return Execute<int?>("spPrivilegeUpdate", privID, parentID, name, desc, typeID, defPriv, appID, code);
         }
 
         public List<GetPrivilegeTypes_Result> GetPrivilegeTypes(int typeID)
@@ -127,14 +121,14 @@ namespace Melsabex.SecurityManager.EntityDataModel
             return Execute<GetParentPrivileges_Result>("GetParentPrivileges");
         }
 
-        public List<GetGroupsByPrivilegeID_Result> GetGroupsByPrivilegeID(int privilegeID)
+        public List<GetGroupsByPrivilegeID_Result> GetGroupsByPrivilegeID(int privID)
         {
-            return Execute<GetGroupsByPrivilegeID_Result>("GetGroupsByPrivilegeID", privilegeID);
+            return Execute<GetGroupsByPrivilegeID_Result>("GetGroupsByPrivilegeID", privID);
         }
 
-        public List<GetUsersByPrivilegeID_Result> GetUsersByPrivilegeID(int privilegeID)
+        public List<GetUsersByPrivilegeID_Result> GetUsersByPrivilegeID(int privID)
         {
-            return Execute<GetUsersByPrivilegeID_Result>("GetUsersByPrivilegeID", privilegeID);
+            return Execute<GetUsersByPrivilegeID_Result>("GetUsersByPrivilegeID", privID);
         }
 
         public List<spPrivilegesFetchForUserMaintenanceByAppID_Result> spPrivilegesFetchForUserMaintenanceByAppID(int admin, int user, int? appID)
@@ -147,9 +141,9 @@ namespace Melsabex.SecurityManager.EntityDataModel
             return Execute<spPrivilegesFetchForGroupMaintenanceByAppIDGroupID_Result>("spPrivilegesFetchForGroupMaintenanceByAppIDGroupID", appID, groupID, userID);
         }
 
-        public List<spPrivilegeSelectByApplicationAndCode_Result> spPrivilegeSelectByApplicationAndCode(int appID, string privilegeCode)
+        public List<spPrivilegeSelectByApplicationAndCode_Result> spPrivilegeSelectByApplicationAndCode(int appID, string code)
         {
-            return Execute<spPrivilegeSelectByApplicationAndCode_Result>("spPrivilegeSelectByApplicationAndCode", appID, privilegeCode);
+            return Execute<spPrivilegeSelectByApplicationAndCode_Result>("spPrivilegeSelectByApplicationAndCode", appID, code);
         }
 
         public List<int?> spLocationPrivilegeIDFetchByDealerCode(string dealerCode)
@@ -172,14 +166,14 @@ namespace Melsabex.SecurityManager.EntityDataModel
             return Execute<spMenuGetbyPageID_Result>("spMenuGetbyPageID", pageID);
         }
 
-        public int MenuInsertCommand(int parentID, int appID, string description, int ordinal, bool isHeading, string url, int privilegeID, string icon, string target, string toolTip, string pageCode)
+        public int MenuInsertCommand(int parentID, int appID, string desc, int ord, bool isHeading, string url, int privID, string icon, string target, string toolTip, string pageCode)
         {
-            return Execute<int>("MenuInsertCommand", parentID, appID, description, ordinal, isHeading, url, privilegeID, icon, target, toolTip, pageCode).FirstOrDefault();
+            return Execute<int>("MenuInsertCommand", parentID, appID, desc, ord, isHeading, url, privID, icon, target, toolTip, pageCode).FirstOrDefault();
         }
 
-        public int MenuUpdateCommand(int pageID, string description, string url, int privilegeID, int menuID, int parentID, int ordinal, bool isHeading, string icon, string target, string toolTip, int appID, string pageCode)
+        public int MenuUpdateCommand(int pageID, string desc, string url, int privID, int menuID, int parentID, int ord, bool isHeading, string icon, string target, string toolTip, int appID, string pageCode)
         {
-            return Execute<int>("MenuUpdateCommand", pageID, description, url, privilegeID, menuID, parentID, ordinal, isHeading, icon, target, toolTip, appID, pageCode).FirstOrDefault();
+            return Execute<int>("MenuUpdateCommand", pageID, desc, url, privID, menuID, parentID, ord, isHeading, icon, target, toolTip, appID, pageCode).FirstOrDefault();
         }
 
         public List<UserBookmarksSelectbyUser_Result> UserBookmarksSelectbyUser(int userID, int appID)
@@ -227,29 +221,24 @@ namespace Melsabex.SecurityManager.EntityDataModel
             return Execute<spSessionArchiveFirstLoginDate_Result>("spSessionArchiveFirstLoginDate");
         }
 
-        /// <summary>
-        /// Runs the function with the values as parameters; a scalar T takes column 0, a class gets
-        /// each column in the property of the same name, and a column without one is skipped.
-        /// </summary>
+        // A scalar T takes column 0; a class, each column that has a property of its name.
         private List<T> Execute<T>(string procedure, params object[] values)
         {
             List<T> results = new List<T>();
             using (NpgsqlCommand command = new NpgsqlCommand(null, connection))
             {
-                string[] placeholders = new string[values.Length];
-                for (int i = 0; i < values.Length; i++)
+                foreach (object value in values)
                 {
-                    placeholders[i] = "$" + (i + 1);
-                    command.Parameters.Add(new NpgsqlParameter { Value = values[i] ?? DBNull.Value });
+                    command.Parameters.Add(new NpgsqlParameter { Value = value ?? DBNull.Value });
                 }
-                command.CommandText = "SELECT * FROM " + procedure + "(" + string.Join(", ", placeholders) + ")";
+                command.CommandText = "SELECT * FROM " + procedure + "(" + string.Join(", ", values.Select((value, i) => "$" + (i + 1))) + ")";
                 using (NpgsqlDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())
                     {
                         if (typeof(T).IsValueType)
                         {
-                            results.Add(reader.IsDBNull(0) ? default(T) : (T)reader.GetValue(0));
+                            results.Add(reader.GetValue(0).To<T>());
                             continue;
                         }
                         T result = Activator.CreateInstance<T>();
