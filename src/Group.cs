@@ -181,8 +181,7 @@ namespace Melsabex.SecurityManager.BO
         public void Insert(string groupName, string description)
         {
             InheritedGroup group = new InheritedGroup();
-            // The name is trimmed for the duplicate check but stored untrimmed, so a name with
-            // padding passes the check against its trimmed twin.
+            // The name is trimmed for the duplicate check and stored trimmed.
             DataSet ds = group.GetGroupName(groupName.Trim());
             if (ds.Tables[0].Rows.Count > 0)
             {
@@ -192,7 +191,7 @@ namespace Melsabex.SecurityManager.BO
             }
             InheritedGroupTx grouptx = new InheritedGroupTx();
             // Description must be non-null or Trim throws; the new ID is kept on this instance.
-            GroupID = grouptx.InsertNewGroup(groupName, description.Trim()).To<int>();
+            GroupID = grouptx.InsertNewGroup(groupName.Trim(), description.Trim()).To<int>();
         }
 
         public static void AddGroup(int parentID, int groupID)

@@ -14,7 +14,7 @@ namespace Melsabex.SecurityManager.Tests
         {
             string name = Unique();
             Group group = new Group();
-            group.Insert(name, "Description");
+            group.Insert(" " + name + " ", "Description");
             int groupID = new Group(name).GroupID;
             Assert.Equal(group.GroupID, groupID);
             Assert.Throws<ValidationException>(() => group.Insert(name, "Description"));
