@@ -4,7 +4,6 @@ using System.Linq;
 using System.Transactions;
 using Melsabex.SecurityManager.Entity;
 using Melsabex.SecurityManager.DA;
-using Melsabex.Transactions;
 using Melsabex.SecurityManager.EntityDataModel;
 using System.Data;
 using Melsabex.Common;
@@ -55,7 +54,7 @@ namespace Melsabex.SecurityManager.BO
        public void SaveGroup(string editUser, string groupID, string applicationID, 
 			Hashtable users, Hashtable groups, Hashtable privs)
         {
-            using (TxScope scope = new TxScope(TransactionScopeOption.Required))
+            using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Required))
             {
                 InheritedGroupTx group = new InheritedGroupTx();
 
