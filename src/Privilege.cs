@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melsabex.SecurityManager.Entity;
-using Melsabex.SecurityManager.EntityDataModel;using Melsabex.Common;
+using Melsabex.SecurityManager.EntityDataModel;
+using Melsabex.Common;
 
 namespace Melsabex.SecurityManager.BO
 {
@@ -82,8 +83,8 @@ namespace Melsabex.SecurityManager.BO
             }
             using (SecurityManagerEntities sle = new SecurityManagerEntities())
             {
-                // The returned value is read but not used.
-                int privID = sle.spPrivilegeUpdate(PrivilegeID, parentID, name, desc, typeID, defPriv, appID, code).FirstOrDefault().To<int>();
+                // The returned ID is not used.
+                sle.spPrivilegeUpdate(PrivilegeID, parentID, name, desc, typeID, defPriv, appID, code);
             }
         }
 
