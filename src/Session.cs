@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melsabex.SecurityManager.Entity;
-using Melsabex.SecurityManager.EntityDataModel;using Melsabex.Common;
+using Melsabex.SecurityManager.EntityDataModel;
+using Melsabex.Common;
 
 namespace Melsabex.SecurityManager.BO
 {
@@ -32,10 +33,10 @@ namespace Melsabex.SecurityManager.BO
         {
             using (SecurityManagerEntities sle = new SecurityManagerEntities())
             {
-                var l = sle.spSessionLoginForToday().ToList();
+                var rows = sle.spSessionLoginForToday().ToList();
                 // Assumes the procedure always returns at least one row; an empty result throws on
                 // index 0.
-                return l[0].NumberLoginsToday.To<int>();
+                return rows[0].NumberLoginsToday.To<int>();
             }
         }
 
@@ -43,10 +44,10 @@ namespace Melsabex.SecurityManager.BO
         {
             using (SecurityManagerEntities sle = new SecurityManagerEntities())
             {
-                var l = sle.spSessionArchiveUniqueLogins().ToList();
+                var rows = sle.spSessionArchiveUniqueLogins().ToList();
                 // Counts the returned rows; each row stands for one unique login, so the count is
                 // the figure itself.
-                return l.Count().To<int>();
+                return rows.Count;
             }
         }
 
@@ -54,10 +55,10 @@ namespace Melsabex.SecurityManager.BO
         {
             using (SecurityManagerEntities sle = new SecurityManagerEntities())
             {
-                var l = sle.spSessionArchiveFirstLoginDate().ToList();
+                var rows = sle.spSessionArchiveFirstLoginDate().ToList();
                 // Same single-row assumption as the daily count; an empty archive makes this
                 // throw.
-                return l[0].FirstLoginDate.To<DateTime>();
+                return rows[0].FirstLoginDate.To<DateTime>();
             }
         }
     }
