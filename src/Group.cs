@@ -38,7 +38,7 @@ namespace Melsabex.SecurityManager.BO
                 int? result = sle.spGroupIDGetByGroupName(groupName).FirstOrDefault();
                 if (result.HasValue)
                 {
-                    GroupID = result ?? 0;
+                    GroupID = result.Value;
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace Melsabex.SecurityManager.BO
                 group.GroupPrivsDeleteInsert(groupID, applicationID, privs);
 
                 //Insert/Delete User Inheritance
-                //needs groypID, User/Inheritable Groups
+                //needs groupID, User/Inheritable Groups
                 group.GroupUsersDeleteInsert(groupID, users, editUser);
 
                 // Without Complete the scope disposes uncommitted and every change above is
